@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace CalKj.Core.Models
+{
+    [System.Xml.Serialization.XmlRoot("Exercises")]
+    public class Exercises : List<ExerciseItem>
+    {
+    }
+}

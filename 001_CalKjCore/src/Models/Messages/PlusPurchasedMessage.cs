@@ -1,0 +1,11 @@
+using TinyMessenger;
+
+namespace CalKj.Core.Models.Messages
+{
+    public class PlusPurchasedMessage : TinyMessageBase
+    {
+        public PlusPurchasedMessage(object sender) : base(sender)
+        {
+        }
+    }
+}

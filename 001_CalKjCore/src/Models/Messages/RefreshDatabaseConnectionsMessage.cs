@@ -1,0 +1,11 @@
+using TinyMessenger;
+
+namespace CalKj.Core.Models.Messages
+{
+    public class RefreshDatabaseConnectionsMessage : TinyMessageBase
+    {
+        public RefreshDatabaseConnectionsMessage(object sender) : base(sender)
+        {
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace CalKj.Core.PageModels.CellModels
+{
+    public class GroupHeaderCellModel : BaseCellModel
+    {
+    }
+}

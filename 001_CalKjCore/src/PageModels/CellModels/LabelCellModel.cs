@@ -1,0 +1,7 @@
+namespace CalKj.Core.PageModels.CellModels
+{
+    public class LabelCellModel : BaseCellModel
+    {
+
+    }
+}

@@ -1,0 +1,15 @@
+using CalKj.Core.Settings;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace CalKj.Core.Pages
+{
+    [XamlCompilation(XamlCompilationOptions.Skip)]
+    public partial class AboutPage : BasePage
+    {
+        public AboutPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using CalKj.Core.Models;
+using CalKj.Core.Services.Contracts.Calculators;
+
+namespace CalKj.Core.Services.Implementations.Calculators
+{
+	public class EnergyToWeightService : IEnergyToWeightService
+	{
+		public double CalculateGrams(double kiloJoules) => kiloJoules / LocalConstants.FatEnergyDensity;
+	}
+}

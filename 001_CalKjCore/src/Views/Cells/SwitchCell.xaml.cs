@@ -1,0 +1,13 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace CalKj.Core.Views.Cells
+{
+    public partial class SwitchCell : BaseCell
+    {
+        public SwitchCell ()
+        {
+            InitializeComponent ();
+        }
+    }
+}
