@@ -12,7 +12,7 @@ namespace CalKj.Core
     /// </summary>
     public static class Logging
     {
-        public static void Log(string message, LogLevel level = LogLevel.Debug)
+        public static void Log(this string message, LogLevel level = LogLevel.Debug)
         {
         }
 
@@ -20,7 +20,7 @@ namespace CalKj.Core
         /// The level is ignored. Caller details are filled in at this call, so the entries show
         /// this file and the Log member rather than the original caller.
         /// </summary>
-        public static void Log(Exception ex, LogLevel level = LogLevel.Debug, bool suppressUiAlert = false)
+        public static void Log(this Exception ex, LogLevel level = LogLevel.Debug, bool suppressUiAlert = false)
         {
             LogError(ex, suppressUiAlert: suppressUiAlert);
         }
@@ -28,7 +28,7 @@ namespace CalKj.Core
         /// <summary>
         /// Passes the full text from ToString, including the stack trace.
         /// </summary>
-        public static void LogError(Exception ex, [CallerMemberName] string memberName = null, [CallerFilePath] string fileName = null, [CallerLineNumber] int sourceLine = 0, bool suppressUiAlert = false) => LogError(ex.ToString(), memberName, fileName, sourceLine, false);
+        public static void LogError(this Exception ex, [CallerMemberName] string memberName = null, [CallerFilePath] string fileName = null, [CallerLineNumber] int sourceLine = 0, bool suppressUiAlert = false) => LogError(ex.ToString(), memberName, fileName, sourceLine, false);
 
         /// <summary>
         /// Every failure is swallowed, including a failure to resolve the analytics service, so

@@ -7,7 +7,7 @@ namespace CalKj.Core.Extensions
 {
     public static class EnumExtensions
     {
-        public static Enum GetEnumFromValue<T>(string stringEnum)
+        public static Enum GetEnumFromValue<T>(this string stringEnum)
         {
             foreach (var e in Enum.GetValues(typeof(T)))
             {

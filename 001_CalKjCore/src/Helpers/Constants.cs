@@ -16,6 +16,7 @@ namespace CalKj.Core.Helpers
         public const float OuncesInGram = 0.035274f;
         public const float GramsInKiloGram = 1000;
         public const float OuncesInPound = 16;
+        public const int DecimalPlaceRounding = 2;
         public const double SecondsBeforeEnablingCancelOnAdScreenDefault = 3d;
         public const int CalculatorLoadDisplayAdFrequencyDefault = 10;
         public const int PurchasePlusAdEnableTimerFrequencyDefault = 10;

@@ -139,7 +139,7 @@ namespace CalKj.Core.PageModels
       }
     }
 
-    Profile _profile;
+    Models.Profile _profile;
     IList<ExerciseItem> _listOfExercises;
     EnergyConversionResult _energyConversionResult;
 
@@ -177,7 +177,7 @@ namespace CalKj.Core.PageModels
 
     ICommand _conversionDirectionChangedCommand;
     public ICommand ConversionDirectionChanged =>
-        _conversionDirectionChangedCommand ?? (_conversionDirectionChangedCommand = new Command<string>(arg => ConversionDirection = EnumExtensions.GetEnumFromValue<ConversionDirection>(arg)));
+        _conversionDirectionChangedCommand ?? (_conversionDirectionChangedCommand = new Command<string>(arg => ConversionDirection = (ConversionDirection) EnumExtensions.GetEnumFromValue<ConversionDirection>(arg)));
 
     /*
      * Initialise the page viewmodel

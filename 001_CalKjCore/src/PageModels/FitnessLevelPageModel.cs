@@ -81,7 +81,7 @@ namespace CalKj.Core.PageModels
         {
 	        try
 	        {
-				var level = fitnessLevel.GetEnumFromValue<FitnessLevel>();
+				var level = (FitnessLevel) fitnessLevel.GetEnumFromValue<FitnessLevel>();
 
 				Profile.FitnessLevel = level;
 

@@ -82,7 +82,7 @@ namespace CalKj.Core.PageModels
         {
 	        try
 	        {
-				var selectGender = gender.GetEnumFromValue<Gender>();
+				var selectGender = (Gender) gender.GetEnumFromValue<Gender>();
 
 		        Profile.Gender = selectGender;
 

@@ -13,7 +13,7 @@ namespace CalKj.Core.PageModels
     /// <summary>
     /// Name under which analytics records this screen.
     /// </summary>
-    [AnalyticsViewName(ViewName: "Measurements")]
+    [AnalyticsViewName(viewName: "Measurements")]
     public class MeasurementsPageModel : BaseProfilePageModel
     {
         #region Fields

@@ -17,7 +17,7 @@ namespace CalKj.Core.PageModels
     using Syncfusion.SfPicker.XForms;
     using Xamarin.Forms;
 
-    [AnalyticsViewName(ViewName: nameof(NewProfilePageModel))]
+    [AnalyticsViewName(viewName: nameof(NewProfilePageModel))]
     public class NewProfilePageModel : BasePageModel
     {
         #region Fields
@@ -458,7 +458,7 @@ namespace CalKj.Core.PageModels
         {
             try
             {
-                var args = obj as SelectionChangedEventArgs;
+                var args = obj as Syncfusion.SfPicker.XForms.SelectionChangedEventArgs;
                 var item = GetSelectedItems(args.NewValue as ICollection);
                 var date = DateTime.ParseExact(item, "dd/MM/yyyy", CultureInfo.InvariantCulture);
                 DateOfBirth = DateToAge(date);

@@ -1,4 +1,3 @@
-using CalKj.Core.Settings;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,4 +1,3 @@
-using CalKj.Core.PageModels.Profile;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

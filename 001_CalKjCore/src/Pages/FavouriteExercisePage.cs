@@ -1,7 +1,6 @@
 using System.Runtime.CompilerServices;
 using CalKj.Core.Constants;
 using CalKj.Core.Controls;
-using CalKj.Core.PageModels.Profile;
 using Plugin.Connectivity;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;

@@ -1,7 +1,7 @@
 using System;
 using CalKj.Core.Models;
 using CalKj.Core.Pages;
-using CalKj.Core.PageModels.Profile;
+using CalKj.Core.PageModels;
 using Plugin.Connectivity;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,6 +1,6 @@
 using System;
 using CalKj.Core.Models;
-using CalKj.Core.PageModels.Profile;
+using CalKj.Core.PageModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

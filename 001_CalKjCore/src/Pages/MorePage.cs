@@ -1,6 +1,5 @@
 using CalKj.Core.Models;
 using CalKj.Core.PageModels;
-using CalKj.Core.PageModels.More;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

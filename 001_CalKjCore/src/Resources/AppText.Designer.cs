@@ -1471,5 +1471,23 @@ namespace CalKj.Core.Resources {
                 return ResourceManager.GetString("ExerciseToEnergyCalculator", resourceCulture);
             }
         }
+        
+        public static string UpgradeToText {
+            get {
+                return ResourceManager.GetString("UpgradeToText", resourceCulture);
+            }
+        }
+        
+        public static string PlusText {
+            get {
+                return ResourceManager.GetString("PlusText", resourceCulture);
+            }
+        }
+        
+        public static string CurrentPlusPriceText {
+            get {
+                return ResourceManager.GetString("CurrentPlusPriceText", resourceCulture);
+            }
+        }
     }
 }

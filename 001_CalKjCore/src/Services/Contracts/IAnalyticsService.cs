@@ -44,6 +44,6 @@ namespace CalKj.Core.Services.Contracts
         /// <summary>
         /// Sets a user property
         /// </summary>
-        Task SetUserProperty(string name, string value);
+        Task SetUserProperty(string propertyName, string value);
     }
 }

@@ -16,7 +16,7 @@ namespace CalKj.Core.Services.Implementations
 		public RemoteConfigService()
 		{
 			_client = new HttpClient();
-			_client.BaseAddress = new Uri(_baseUrl + "/");
+			_client.BaseAddress = new Uri((Environment.GetEnvironmentVariable("CALKJ_API_URL") ?? _baseUrl) + "/");
 		}
 
 		public async Task<RemoteCalKjConfig> GetRemoteConfig()

@@ -147,7 +147,7 @@ namespace CalKj.Core.Services.Implementations.Calculators
 			}
 
 			_bodyInfo.CaloriesBurnedDaily = (int) Math.Round(result, 0);
-			_bodyInfo.KiloJoulesBurnedDaily = (int) Math.Round(result * LocalConstants.CalToKjRatio, 0);
+			_bodyInfo.KiloJoulesBurnedDaily = (int) Math.Round(result * Helpers.Constants.JoulesInCalorie, 0);
 		}
 
 		private void CalculateIdealWeightRange()

@@ -19,16 +19,16 @@ namespace CalKj.Core.Services.Implementations.Calculators
 		{
 			var result = new EnergyConversionResult();
 
-			if (direction == ConversionDirection.KilojoulesToCalories)
+			if (direction == ConversionDirection.KiloJoulesToCalories)
 			{
 				result.KiloJoules = value;
-				result.Calories = (value / LocalConstants.CalToKjRatio);
+				result.Calories = (value / Helpers.Constants.JoulesInCalorie);
 				result.Result = result.Calories;
 			}
 			else
 			{
 				result.Calories = value;
-				result.KiloJoules = value * LocalConstants.CalToKjRatio;
+				result.KiloJoules = value * Helpers.Constants.JoulesInCalorie;
 				result.Result = result.KiloJoules;
 			}
 

@@ -5,6 +5,6 @@ namespace CalKj.Core.Services.Implementations.Calculators
 {
 	public class EnergyToWeightService : IEnergyToWeightService
 	{
-		public double CalculateGrams(double kiloJoules) => kiloJoules / LocalConstants.FatEnergyDensity;
+		public double CalculateGrams(double kiloJoules) => kiloJoules / Helpers.Constants.KiloJoulesInGram;
 	}
 }

@@ -39,7 +39,7 @@ namespace CalKj.Core.Services.Implementations.Calculators
 				weightInPounds = profile.Weight.Value * 2.204622507095337;
 			}
 
-			var result = (int) Math.Round(kiloJoules / LocalConstants.CalToKjRatio / (exercise.ExerciseValue * weightInPounds), 0);
+			var result = (int) Math.Round(kiloJoules / Helpers.Constants.JoulesInCalorie / (exercise.ExerciseValue * weightInPounds), 0);
 			exercise.TimeExercisingInMinutes = result;
 			if (result <= 0)
 			{
@@ -127,13 +127,13 @@ namespace CalKj.Core.Services.Implementations.Calculators
 
 			var result = (exercise.ExerciseValue * weightInPounds * minutes);
 
-			if (conversionDirection == ConversionDirection.KilojoulesToCalories)
+			if (conversionDirection == ConversionDirection.KiloJoulesToCalories)
 			{
-				var calToKj = result * LocalConstants.CalToKjRatio;
-				return Task.FromResult($"{calToKj.ToString("N" + LocalConstants.DecimalPlaceRounding)} kJs");
+				var calToKj = result * Helpers.Constants.JoulesInCalorie;
+				return Task.FromResult($"{calToKj.ToString("N" + Helpers.Constants.DecimalPlaceRounding)} kJs");
 			}
 
-			return Task.FromResult($"{result.ToString("N" + LocalConstants.DecimalPlaceRounding)} Cal");
+			return Task.FromResult($"{result.ToString("N" + Helpers.Constants.DecimalPlaceRounding)} Cal");
 		}
 	}
 }

@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace CalKj.Core.Controls.Labels
+{
+    public class MediumBoldLabel : Label
+    {
+    }
+}

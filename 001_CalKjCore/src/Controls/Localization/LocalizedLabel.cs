@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace CalKj.Core.Controls.Localization
+{
+    public class LocalizedLabel : Label
+    {
+    }
+}
