@@ -34,7 +34,7 @@ namespace CalKj.Droid.Effects {
 
                 var effect = (FlatButtonEffect) Element.Effects.FirstOrDefault(e => e is FlatButtonEffect);
             } catch (Exception ex) {
-                Logging.Log(ex, LogLevel.ERROR);
+                Logging.Log(ex, LogLevel.Error);
             }
         }
     }

@@ -30,7 +30,7 @@ namespace CalKj.Droid.Renderers {
                     await InitialiseControl();
                 }
             } catch (Exception ex) {
-                Logging.Log(ex, LogLevel.ERROR);
+                Logging.Log(ex, LogLevel.Error);
             }
         }
         
@@ -60,7 +60,7 @@ namespace CalKj.Droid.Renderers {
 
                 SetNativeControl(_adView);
             } catch (Exception e) {
-                Logging.Log(e, LogLevel.ERROR);
+                Logging.Log(e, LogLevel.Error);
             }
         }
 
@@ -93,7 +93,7 @@ namespace CalKj.Droid.Renderers {
 
                     _adListenerAdView.SetBackgroundColor(color.ToAndroid());
                 } catch (Exception e) {
-                    Logging.Log(e, LogLevel.ERROR);
+                    Logging.Log(e, LogLevel.Error);
                 }
             }
 
@@ -115,7 +115,7 @@ namespace CalKj.Droid.Renderers {
                     _adControlView.InputTransparent = true;
                     Logging.Log($"OnAdFailedToLoad ErrorCode: {errorCode.ToString()}");
                 } catch (Exception e) {
-                    Logging.Log(e, LogLevel.ERROR);
+                    Logging.Log(e, LogLevel.Error);
                 }
                
             }

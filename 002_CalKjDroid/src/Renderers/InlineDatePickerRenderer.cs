@@ -32,7 +32,7 @@ namespace CalKj.Droid.Renderers {
                     Element.SelectedDate = date;
                 }
             } catch (Exception e) {
-                Logging.Log(e, LogLevel.ERROR);
+                Logging.Log(e, LogLevel.Error);
             }
         }
 
@@ -63,7 +63,7 @@ namespace CalKj.Droid.Renderers {
 
                 SetNativeControl(_datePicker);
             } catch (Exception e) {
-                Logging.Log(e, LogLevel.ERROR);
+                Logging.Log(e, LogLevel.Error);
             }
         }
     }

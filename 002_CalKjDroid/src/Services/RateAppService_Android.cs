@@ -48,8 +48,8 @@ namespace CalKj.Droid.Services
 
                     alert.SetButton(DontAskAgainText, async (s, e) =>
                     {
-                        await SavePromptResult(PromptRateAppResult.DontShowAgain);
-                        taskCompletion.SetResult(PromptRateAppResult.DontShowAgain);
+                        await SavePromptResult(PromptRateAppResult.DontAskAgain);
+                        taskCompletion.SetResult(PromptRateAppResult.DontAskAgain);
                     });
 
                     alert.SetButton2(RemindMeLaterText, async (s, e) =>

@@ -232,9 +232,10 @@ namespace Android.Content
                             _prefs._values[change.Key] = change.Value;
                     }
                     Directory.CreateDirectory(Path.GetDirectoryName(_prefs._path));
-                    new XDocument(new XDeclaration("1.0", "utf-8", "yes"),
-                        new XElement("map", _prefs._values.Select(v => new XElement("string", new XAttribute("name", v.Key), v.Value))))
-                        .Save(_prefs._path);
+                    using (var writer = System.Xml.XmlWriter.Create(_prefs._path, new System.Xml.XmlWriterSettings { Encoding = new System.Text.UTF8Encoding(false), Indent = true }))
+                        new XDocument(new XDeclaration("1.0", "utf-8", "yes"),
+                            new XElement("map", _prefs._values.Select(v => new XElement("string", new XAttribute("name", v.Key), v.Value))))
+                            .Save(writer);
                     return true;
                 }
             }
