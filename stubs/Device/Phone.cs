@@ -73,6 +73,8 @@ namespace Device
                 AppContext.SetData("device.offline", _offline);
                 AppContext.SetData("device.log", (Action<string>)Print);
                 AppContext.SetData("device.app", AppContext.BaseDirectory);
+                // The app's background work must not wait for a host's blocked pool threads.
+                ThreadPool.SetMinThreads(32, 32);
                 ResetLibraries();
                 StartUiThread();
 
@@ -309,11 +311,14 @@ namespace Device
                 var next = _looper.Queue.NextDueIn;
                 var nowProcessed = _looper.Queue.Processed;
                 var nowCompleted = ThreadPool.CompletedWorkItemCount;
-                if ((next.HasValue && next.Value < soon) || ThreadPool.PendingWorkItemCount > 0 || nowProcessed != processed || nowCompleted != completed)
+                // A host such as a test runner completes a work item now and then of its own: one
+                // completion in a sample is not the app at work.
+                var busy = (next.HasValue && next.Value < soon) || ThreadPool.PendingWorkItemCount > 0 || nowProcessed != processed || nowCompleted > completed + 1;
+                processed = nowProcessed;
+                completed = nowCompleted;
+                if (busy)
                 {
                     quietSince = clock.Elapsed;
-                    processed = nowProcessed;
-                    completed = nowCompleted;
                 }
                 else if (clock.Elapsed - quietSince >= quiet)
                 {
