@@ -39,9 +39,10 @@ namespace CalKj.Core.Services.Implementations.Calculators
 				weightInPounds = profile.Weight.Value * 2.204622507095337;
 			}
 
-			var result = (int) Math.Round(kiloJoules / Helpers.Constants.JoulesInCalorie / (exercise.ExerciseValue * weightInPounds), 0);
+			var minutes = kiloJoules / Helpers.Constants.JoulesInCalorie / (exercise.ExerciseValue * weightInPounds);
+			var result = (int) Math.Round(minutes, 0);
 			exercise.TimeExercisingInMinutes = result;
-			if (result <= 0)
+			if (minutes <= 0)
 			{
 				exercise.ResultText = "";
 				exercise.IsBlank = true;
@@ -50,7 +51,7 @@ namespace CalKj.Core.Services.Implementations.Calculators
 			{
 				exercise.IsBlank = false;
 
-				if (result < 1)
+				if (minutes < 1)
 				{
 					exercise.ResultText = Resources.AppText.ResultTextToExerciseUnderMinute.FormatWith(exercise.LocalisedDescription);
 				}
