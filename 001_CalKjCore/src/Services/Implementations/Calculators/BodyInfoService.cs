@@ -128,7 +128,7 @@ namespace CalKj.Core.Services.Implementations.Calculators
 				return;
 			}
 
-			if (_bodyInfo.BodyMassIndex > 30)
+			if (_bodyInfo.BodyMassIndex >= 30)
 			{
 				_bodyInfo.WeightCategory = WeightCategory.Obese;
 			}
