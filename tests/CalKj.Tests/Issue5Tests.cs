@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using CalKj.Core.Extensions;
 using CalKj.Core.Helpers;
 using CalKj.Core.Models;
 using CalKj.Core.Resources;
@@ -170,6 +172,16 @@ namespace CalKj.Tests
             var info = Calculate(80, 180, DateTime.Today.AddYears(-28).AddDays(daysAfterBirthday));
 
             Assert.Equal(calories, info.CaloriesBurnedDaily);
+        }
+
+        // A birthday today counts also when only one of the two years is a leap year.
+        [Fact]
+        public void BirthdayTodayCountsAcrossLeapYears()
+        {
+            var today = DateTime.Today;
+            var years = Enumerable.Range(20, 8).First(y => DateTime.IsLeapYear(today.Year - y) != DateTime.IsLeapYear(today.Year));
+
+            Assert.Equal(years, today.AddYears(-years).GetAgeFromDob());
         }
 
         static BodyInfo Calculate(double kilos, double cms, DateTime dob) =>

@@ -75,7 +75,7 @@ namespace CalKj.Core.Extensions
         public static int GetAgeFromDob(this DateTime dateOfBirth)
         {
             int age = DateUtils.CurrentDateTime().Year - dateOfBirth.Year;
-            if (DateTime.Now.DayOfYear < dateOfBirth.DayOfYear)
+            if (DateUtils.CurrentDateTime().Date < dateOfBirth.Date.AddYears(age))
                 age--;
 
             return age;
