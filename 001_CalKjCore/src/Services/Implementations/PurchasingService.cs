@@ -43,7 +43,7 @@ namespace CalKj.Core.Services.Implementations
 					foreach (var product in products)
 					{
 						var cacheKey = PlusProductCacheKey.FormatWith(product.ProductId);
-						Application.Current.Properties.Add(cacheKey, product);
+						Application.Current.Properties[cacheKey] = product;
 						Logging.Log($"Added '{cacheKey}' to cache", LogLevel.Debug);
 					}
 				}
