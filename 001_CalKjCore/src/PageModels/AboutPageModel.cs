@@ -73,7 +73,7 @@ namespace CalKj.Core.PageModels
 
         VersionNameText = AppText.AppNameFree;
 
-        var version = await _appService.GetFormattedAppVersion();
+        var version = await _appService.GetShortAppVersion();
         var versionBuildNumber = await _appService.GetAppVersion();
         var fullVersionString = version + " (build " + versionBuildNumber + ")";
 

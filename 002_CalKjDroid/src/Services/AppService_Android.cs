@@ -33,7 +33,7 @@ namespace CalKj.Droid.Services
 
         public Task<string> GetShortAppVersion()
         {
-            return GetFormattedAppVersion();
+            return Task.FromResult(_context.PackageManager.GetPackageInfo(_context.PackageName, 0).VersionName);
         }
 
         public Task<string> GetFormattedAppVersion()
