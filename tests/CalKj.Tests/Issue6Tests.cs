@@ -243,25 +243,5 @@ namespace CalKj.Tests
                 Assert.True(db.ExecuteScalar<int>("select count(*) from ExerciseItem") > 10);
             Assert.Contains($"INTENT android.intent.action.SEND type=application/zip extras={{android.intent.extra.STREAM=file://{zip}}} chooser=\"Send\"", phone.Log);
         }
-
-        // Test code only: a store where Plus has been bought.
-        sealed class PayingStore : IInAppBilling
-        {
-            static InAppBillingPurchase Plus => new InAppBillingPurchase { Id = "order-1", ProductId = "upgrade_plus", PurchaseToken = "token-1", State = PurchaseState.Purchased };
-
-            public Task<bool> ConnectAsync(bool enablePendingPurchases = true) => Task.FromResult(true);
-
-            public Task DisconnectAsync() => Task.CompletedTask;
-
-            public Task<IEnumerable<InAppBillingProduct>> GetProductInfoAsync(ItemType itemType, params string[] productIds)
-                => Task.FromResult<IEnumerable<InAppBillingProduct>>(new[] { new InAppBillingProduct { ProductId = "upgrade_plus", LocalizedPrice = "$2.99" } });
-
-            public Task<IEnumerable<InAppBillingPurchase>> GetPurchasesAsync(ItemType itemType)
-                => Task.FromResult<IEnumerable<InAppBillingPurchase>>(new[] { Plus });
-
-            public Task<InAppBillingPurchase> PurchaseAsync(string productId, ItemType itemType) => Task.FromResult(Plus);
-
-            public Task<bool> FinalizePurchaseAsync(string purchaseToken) => Task.FromResult(true);
-        }
     }
 }

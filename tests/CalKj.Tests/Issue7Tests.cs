@@ -172,16 +172,5 @@ namespace CalKj.Tests
                 Server.Dispose();
             }
         }
-
-        // A store that holds one paid purchase.
-        sealed class PayingStore : InAppBillingImplementation, IInAppBilling
-        {
-            public const string Token = "paid-token";
-
-            public new Task<IEnumerable<InAppBillingPurchase>> GetPurchasesAsync(ItemType itemType) =>
-                Task.FromResult<IEnumerable<InAppBillingPurchase>>(new[] { new InAppBillingPurchase { Id = "1", ProductId = "upgrade_plus", PurchaseToken = Token, State = PurchaseState.Purchased } });
-
-            public new Task<bool> FinalizePurchaseAsync(string purchaseToken) => Task.FromResult(true);
-        }
     }
 }

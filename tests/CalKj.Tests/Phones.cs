@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Threading.Tasks;
 using Device;
-using Xamarin.Forms;
+using Plugin.InAppBilling;
 
 // One stand-in phone at a time: the app's platform and libraries are process-wide.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -38,9 +40,21 @@ namespace CalKj.Tests
 
         public static string Preferences(this Phone phone) =>
             File.ReadAllText(Path.Combine(phone.DataDir, "shared_prefs", "CalKj.xml"));
+    }
 
-        public static T PageModel<T>(this Phone phone) where T : class =>
-            phone.Invoke(() => (Xamarin.Forms.Application.Current.MainPage as MasterDetailPage)?.Detail is NavigationPage nav
-                ? nav.CurrentPage.BindingContext as T : null);
+    // A paying store, for tests alone: it sells Plus and holds one paid purchase of it. Tests put it
+    // in place of the store stand-in and put the stand-in back afterwards.
+    sealed class PayingStore : InAppBillingImplementation, IInAppBilling
+    {
+        public const string Token = "paid-token";
+
+        static InAppBillingPurchase Plus => new InAppBillingPurchase { Id = "order-1", ProductId = "upgrade_plus", PurchaseToken = Token, State = PurchaseState.Purchased };
+
+        public new Task<IEnumerable<InAppBillingPurchase>> GetPurchasesAsync(ItemType itemType) => Task.FromResult<IEnumerable<InAppBillingPurchase>>(new[] { Plus });
+
+        public new Task<InAppBillingPurchase> PurchaseAsync(string productId, ItemType itemType) => Task.FromResult(Plus);
+
+        public new Task<bool> FinalizePurchaseAsync(string purchaseToken) => Task.FromResult(true);
     }
 }
+
