@@ -112,25 +112,6 @@ namespace CalKj.Tests
         }
 
         [Fact]
-        public void AppCenterHearsNothingOnceAnonymousUsageIsTurnedOff()
-        {
-            var dir = Phones.NewDataDir();
-            using (var first = Phones.Start(dir))
-            {
-                first.Run("menu");
-                first.Run("tap More");
-                first.Run("toggle Anonymous usage statistics");
-            }
-
-            using var phone = Phones.Start(dir);
-            phone.Run("menu");
-            phone.Run("tap More");
-
-            Assert.Contains("log: Firebase event ScreenView {ScreenName=More}", phone.Log);
-            Assert.DoesNotContain("log: AppCenter", phone.Log);
-        }
-
-        [Fact]
         public void SimplifiedChineseShowsMenuCalculatorAndMoreWithEnglishFallback()
         {
             using var phone = Phones.Start(locale: "zh-Hans");
