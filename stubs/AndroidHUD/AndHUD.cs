@@ -7,8 +7,7 @@ namespace AndroidHUD
 {
     public enum MaskType
     {
-        None = 1,
-        Clear,
+        Clear = 2,
         Black
     }
 

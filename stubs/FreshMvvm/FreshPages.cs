@@ -12,9 +12,6 @@ namespace FreshMvvm
     {
         public FreshNavigationContainer(Page page, string navigationServiceName) : base(page)
         {
-            NavigationServiceName = navigationServiceName;
         }
-
-        public string NavigationServiceName { get; }
     }
 }

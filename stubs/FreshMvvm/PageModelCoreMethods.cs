@@ -7,9 +7,9 @@ namespace FreshMvvm
 {
     public interface IPageModelCoreMethods
     {
-        Task PushPageModel<T>(object data = null, bool modal = false, bool animate = true) where T : FreshBasePageModel;
-        Task PopPageModel(bool modal = false, bool animate = true);
-        Task PopPageModel(object data, bool modal = false, bool animate = true);
+        Task PushPageModel<T>(object data = null, bool modal = false) where T : FreshBasePageModel;
+        Task PopPageModel(bool modal = false);
+        Task PopPageModel(object data, bool modal = false);
     }
 
     class PageModelCoreMethods : IPageModelCoreMethods
@@ -26,28 +26,28 @@ namespace FreshMvvm
         // Modal pages go on the application's modal stack, the others on the page's NavigationPage.
         static INavigation ModalNavigation => Application.Current.MainPage.Navigation;
 
-        public async Task PushPageModel<T>(object data = null, bool modal = false, bool animate = true) where T : FreshBasePageModel
+        public async Task PushPageModel<T>(object data = null, bool modal = false) where T : FreshBasePageModel
         {
             var page = FreshPageModelResolver.ResolvePageModel<T>(data);
             ((FreshBasePageModel)page.BindingContext).PreviousPageModel = _currentPageModel;
 
             if (modal)
-                await ModalNavigation.PushModalAsync(page, animate);
+                await ModalNavigation.PushModalAsync(page);
             else
-                await _currentPage.Navigation.PushAsync(page, animate);
+                await _currentPage.Navigation.PushAsync(page);
         }
 
-        public async Task PopPageModel(bool modal = false, bool animate = true)
+        public async Task PopPageModel(bool modal = false)
         {
             if (modal)
-                await ModalNavigation.PopModalAsync(animate);
+                await ModalNavigation.PopModalAsync();
             else
-                await _currentPage.Navigation.PopAsync(animate);
+                await _currentPage.Navigation.PopAsync();
         }
 
-        public async Task PopPageModel(object data, bool modal = false, bool animate = true)
+        public async Task PopPageModel(object data, bool modal = false)
         {
-            await PopPageModel(modal, animate);
+            await PopPageModel(modal);
             _currentPageModel.PreviousPageModel?.ReverseInit(data);
         }
     }

@@ -12,7 +12,7 @@ namespace Rg.Plugins.Popup.Services
     {
         IReadOnlyList<PopupPage> PopupStack { get; }
         Task PushAsync(PopupPage page, bool animate = true);
-        Task PopAsync(bool animate = true);
+        Task PopAsync();
     }
 
     public static class PopupNavigation
@@ -35,7 +35,7 @@ namespace Rg.Plugins.Popup.Services
             return Task.CompletedTask;
         }
 
-        public Task PopAsync(bool animate = true)
+        public Task PopAsync()
         {
             var page = _stack.Last();
             _stack.Remove(page);

@@ -7,17 +7,13 @@ namespace TinyMessenger
 {
     public interface ITinyMessage
     {
-        object Sender { get; }
     }
 
     public abstract class TinyMessageBase : ITinyMessage
     {
         protected TinyMessageBase(object sender)
         {
-            Sender = sender;
         }
-
-        public object Sender { get; }
     }
 
     public sealed class TinyMessageSubscriptionToken

@@ -6,7 +6,6 @@ namespace Xamarin.Essentials
 {
     public enum DeviceType
     {
-        Physical,
         Virtual
     }
 

@@ -1,7 +1,6 @@
 // Stand-in for Google Mobile Ads (Android.Gms.Ads): an AdView that loads a blank ad (offline, the
 // load fails as it would without a network) and AndroidX.AppCompat's AppCompatActivity.
 using System;
-using System.Collections.Generic;
 using Android.App;
 using Android.Content;
 using Android.OS;
@@ -38,24 +37,11 @@ namespace Android.Gms.Ads
 
     public class AdRequest
     {
-        AdRequest(IList<string> keywords)
-        {
-            Keywords = keywords;
-        }
-
-        public IList<string> Keywords { get; }
-
         public class Builder
         {
-            readonly List<string> _keywords = new List<string>();
+            public Builder AddKeyword(string keyword) => this;
 
-            public Builder AddKeyword(string keyword)
-            {
-                _keywords.Add(keyword);
-                return this;
-            }
-
-            public AdRequest Build() => new AdRequest(_keywords.ToArray());
+            public AdRequest Build() => new AdRequest();
         }
     }
 

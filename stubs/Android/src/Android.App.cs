@@ -33,8 +33,6 @@ namespace Android.App
 
         public Window Window { get; } = new Window();
 
-        public Intent Intent { get; internal set; }
-
         public bool IsFinishing { get; private set; }
 
         protected virtual void OnCreate(Bundle savedInstanceState)
@@ -131,7 +129,7 @@ namespace Android.App
             if (button.Value.Text == null)
                 return false;
             Dismiss();
-            button.Value.Handler?.Invoke(this, new DialogClickEventArgs(-button.Key));
+            button.Value.Handler?.Invoke(this, new DialogClickEventArgs());
             return true;
         }
 
@@ -192,7 +190,7 @@ namespace Android.App
             AppAssembly = app;
             App = new Application();
             var launcher = app.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
-            new Handler(Looper.MainLooper).Post(() => Launch(launcher, new Intent(App, launcher)));
+            new Handler(Looper.MainLooper).Post(() => Launch(launcher));
         }
 
         internal static void Reset()
@@ -206,15 +204,14 @@ namespace Android.App
         internal static void StartActivity(Context from, Intent intent)
         {
             if (intent.Component != null)
-                new Handler(Looper.MainLooper).Post(() => Launch(intent.Component, intent));
+                new Handler(Looper.MainLooper).Post(() => Launch(intent.Component));
             else
                 Print("INTENT " + intent.Describe());
         }
 
-        static void Launch(Type type, Intent intent)
+        static void Launch(Type type)
         {
             var activity = (Activity)Activator.CreateInstance(type);
-            activity.Intent = intent;
             Activities.Add(activity);
             activity.PerformCreate(null);
             if (activity.IsFinishing)

@@ -53,12 +53,6 @@ namespace Android.Content
 
     public class DialogClickEventArgs : EventArgs
     {
-        public DialogClickEventArgs(int which)
-        {
-            Which = which;
-        }
-
-        public int Which { get; }
     }
 
     public class Intent
@@ -74,10 +68,6 @@ namespace Android.Content
         public const string ExtraTitle = "android.intent.extra.TITLE";
 
         readonly List<KeyValuePair<string, object>> _extras = new List<KeyValuePair<string, object>>();
-
-        public Intent()
-        {
-        }
 
         public Intent(string action)
         {
@@ -98,7 +88,6 @@ namespace Android.Content
         public string Action { get; }
         public Android.Net.Uri Data { get; }
         public string Type { get; private set; }
-        public ActivityFlags Flags { get; private set; }
         internal Type Component { get; }
 
         public Intent SetType(string type)
@@ -107,17 +96,9 @@ namespace Android.Content
             return this;
         }
 
-        public Intent AddFlags(ActivityFlags flags)
-        {
-            Flags |= flags;
-            return this;
-        }
+        public Intent AddFlags(ActivityFlags flags) => this;
 
-        public Intent SetFlags(ActivityFlags flags)
-        {
-            Flags = flags;
-            return this;
-        }
+        public Intent SetFlags(ActivityFlags flags) => this;
 
         public Intent PutExtra(string name, string value) => Put(name, value);
         public Intent PutExtra(string name, string[] value) => Put(name, value);
@@ -247,7 +228,6 @@ namespace Android.Content.PM
 {
     public enum ScreenOrientation
     {
-        Unspecified = -1,
         Portrait = 1,
         FullUser = 13
     }
@@ -262,12 +242,10 @@ namespace Android.Content.PM
     [Flags]
     public enum PackageInfoFlags
     {
-        None = 0
     }
 
     public class PackageInfo
     {
-        public string PackageName { get; internal set; }
         public int VersionCode { get; internal set; }
         public string VersionName { get; internal set; }
     }
@@ -285,7 +263,6 @@ namespace Android.Content.PM
                 throw new NameNotFoundException(packageName);
             return new PackageInfo
             {
-                PackageName = packageName,
                 VersionCode = (int)manifest.Attribute(AndroidNs + "versionCode"),
                 VersionName = (string)manifest.Attribute(AndroidNs + "versionName")
             };

@@ -26,22 +26,7 @@ namespace Android.Graphics
 {
     public struct Color
     {
-        public Color(byte r, byte g, byte b, byte a)
-        {
-            R = r;
-            G = g;
-            B = b;
-            A = a;
-        }
-
-        public byte R { get; }
-        public byte G { get; }
-        public byte B { get; }
-        public byte A { get; }
-
-        public static Color Transparent => new Color(0, 0, 0, 0);
-
-        public override string ToString() => $"#{A:X2}{R:X2}{G:X2}{B:X2}";
+        public static Color Transparent => default;
     }
 }
 

@@ -67,11 +67,6 @@ namespace Android.OS
         // How many messages ran so far (the device watches it to tell when the app settles).
         internal long Processed { get; private set; }
 
-        public bool IsIdle
-        {
-            get { lock (_gate) return !_running && !_messages.Any(m => m.Due <= Clock.ElapsedMilliseconds); }
-        }
-
         // Time until the next message is due (null when none is queued).
         internal TimeSpan? NextDueIn
         {

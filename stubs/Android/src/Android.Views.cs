@@ -21,9 +21,9 @@ namespace Android.Views
 
         public IBinder WindowToken { get; } = new Token();
 
-        internal Android.Graphics.Color BackgroundColor { get; private set; }
-
-        public void SetBackgroundColor(Android.Graphics.Color color) => BackgroundColor = color;
+        public void SetBackgroundColor(Android.Graphics.Color color)
+        {
+        }
 
         class Token : IBinder
         {

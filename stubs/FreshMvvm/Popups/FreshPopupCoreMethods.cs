@@ -14,7 +14,7 @@ namespace FreshMvvm.Popups
             return page.Navigation.PushPopupAsync(page, animate);
         }
 
-        public static Task PopPopupPageModel(this IPageModelCoreMethods coreMethods, bool animate = true)
-            => Application.Current.MainPage.Navigation.PopPopupAsync(animate);
+        public static Task PopPopupPageModel(this IPageModelCoreMethods coreMethods)
+            => Application.Current.MainPage.Navigation.PopPopupAsync();
     }
 }

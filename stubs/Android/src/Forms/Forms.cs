@@ -28,8 +28,6 @@ namespace Xamarin.Forms
 
     public static class Forms
     {
-        public static bool IsInitialized { get; private set; }
-
         public static void Init(Context activity, Bundle bundle)
         {
             foreach (var name in activity.GetType().Assembly.GetReferencedAssemblies())
@@ -40,7 +38,6 @@ namespace Xamarin.Forms
             Ticker.SetDefault(null);
             DependencyService.RegisterSingleton<ISystemResourcesProvider>(new ResourcesProvider());
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
-            IsInitialized = true;
         }
 
         class AndroidPlatformServices : IPlatformServices

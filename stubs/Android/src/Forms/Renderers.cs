@@ -9,20 +9,17 @@ namespace Xamarin.Forms.Platform.Android
 {
     public interface IVisualElementRenderer : IRegisterable
     {
-        VisualElement Element { get; }
         global::Android.Views.View View { get; }
         void SetElement(VisualElement element);
     }
 
     public class ElementChangedEventArgs<TElement> : System.EventArgs where TElement : Element
     {
-        public ElementChangedEventArgs(TElement oldElement, TElement newElement)
+        public ElementChangedEventArgs(TElement newElement)
         {
-            OldElement = oldElement;
             NewElement = newElement;
         }
 
-        public TElement OldElement { get; }
         public TElement NewElement { get; }
     }
 
@@ -37,8 +34,6 @@ namespace Xamarin.Forms.Platform.Android
 
         public TNativeView Control { get; private set; }
 
-        VisualElement IVisualElementRenderer.Element => Element;
-
         global::Android.Views.View IVisualElementRenderer.View => (global::Android.Views.View)Control ?? this;
 
         void IVisualElementRenderer.SetElement(VisualElement element)
@@ -48,7 +43,7 @@ namespace Xamarin.Forms.Platform.Android
                 oldElement.PropertyChanged -= OnElementPropertyChanged;
             Element = (TView)element;
             Element.PropertyChanged += OnElementPropertyChanged;
-            OnElementChanged(new ElementChangedEventArgs<TView>(oldElement, Element));
+            OnElementChanged(new ElementChangedEventArgs<TView>(Element));
             Element.EffectControlProvider = this;
         }
 
@@ -78,7 +73,6 @@ namespace Xamarin.Forms.Platform.Android
 
     public static class ColorExtensions
     {
-        public static global::Android.Graphics.Color ToAndroid(this Color self)
-            => new global::Android.Graphics.Color((byte)(self.R * 255), (byte)(self.G * 255), (byte)(self.B * 255), (byte)(self.A * 255));
+        public static global::Android.Graphics.Color ToAndroid(this Color self) => default;
     }
 }
