@@ -1,5 +1,5 @@
 // Stand-in for Syncfusion.XForms.Pickers' SfDatePicker: holds a date, opens with IsOpen, and a
-// picked date (Pick, as the device's "pick" command does) closes it and raises
+// picked date (Pick, as the device's "pick" command does) closes it and raises SelectionChanged and
 // SelectionChangedCommand with the day, month and year columns as "dd", "MM", "yyyy" texts.
 using System;
 using System.Collections.ObjectModel;
@@ -16,6 +16,8 @@ namespace Syncfusion.XForms.Pickers
         public static readonly BindableProperty MaximumDateProperty = BindableProperty.Create(nameof(MaximumDate), typeof(DateTime), typeof(SfDatePicker), DateTime.MaxValue);
         public static readonly BindableProperty IsOpenProperty = BindableProperty.Create(nameof(IsOpen), typeof(bool), typeof(SfDatePicker), false, BindingMode.TwoWay);
         public static readonly BindableProperty SelectionChangedCommandProperty = BindableProperty.Create(nameof(SelectionChangedCommand), typeof(ICommand), typeof(SfDatePicker));
+
+        public event EventHandler<SelectionChangedEventArgs> SelectionChanged;
 
         public DateTime Date { get => (DateTime)GetValue(DateProperty); set => SetValue(DateProperty, value); }
         public DateTime MaximumDate { get => (DateTime)GetValue(MaximumDateProperty); set => SetValue(MaximumDateProperty, value); }
@@ -38,6 +40,7 @@ namespace Syncfusion.XForms.Pickers
                 date.ToString("yyyy", CultureInfo.InvariantCulture)
             };
             var args = new SelectionChangedEventArgs(columns);
+            SelectionChanged?.Invoke(this, args);
             if (SelectionChangedCommand?.CanExecute(args) == true)
                 SelectionChangedCommand.Execute(args);
         }
