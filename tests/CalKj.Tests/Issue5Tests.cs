@@ -97,7 +97,7 @@ namespace CalKj.Tests
             Assert.All(new[] { "Max", "Anaerobic", "IntervalTraining", "Aerobic", "WeightLoss" },
                 zone => Assert.Equal(AppText.PlusPromptBodyInfoShortText, phone.Text($"HeartRate{zone}ValueLabel")));
 
-            Assert.Contains("(PurchasePlusAdvertisingPage)", phone.Run("tap PurchasePlusPrompt"));
+            Assert.Contains("(PurchasePlusAdvertisingPage)", phone.Run("tap PurchaseButton"));
         }
 
         [Theory]
