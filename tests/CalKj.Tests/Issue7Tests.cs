@@ -126,6 +126,19 @@ namespace CalKj.Tests
             var more = phone.Run("tap 更多");
             Assert.Contains("--- 更多 (MorePage) ---", more);
             Assert.Contains("\"关于这款应用\" \"版权, 联信息, 许可协议\"", more);
+
+            // The tenth calculator display opens the Upgrade page with its countdown.
+            phone.Invoke(() =>
+            {
+                Settings.CalculatorDisplayCount = 9;
+                Settings.SecondsBeforeEnablingCancelOnAdScreen = 1;
+            });
+            phone.Run("menu");
+            Assert.Contains("Button#CancelButton \"购买取消1后\" (disabled)", phone.Run("tap 卡路里"));
+            var counted = phone.Run("wait 2.5");
+            Assert.Contains("Button#CancelButton \"不进入现在你是谁\"", counted);
+            Assert.DoesNotContain("(disabled)", counted);
+            Assert.Contains("(CalculatorPage)", phone.Run("tap CancelButton"));
         }
 
         // Starts the config server on a free loopback port and points the app at it.
