@@ -377,6 +377,8 @@ namespace CalKj.Core
                     {
                         await FreshIOC.Container.Resolve<ISQLite>().ReplaceDatabaseWithDefault();
                         await InitialiseDatabases();
+
+                        Settings.HasPerformedOct2019Upgrade = true;
                     }
                 }
             }

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using CalKj.Core.Helpers;
 using CalKj.Core.Models;
+using CalKj.Core.PageModels;
 using CalKj.Core.Services.Contracts.Data;
 using Device;
 using FreshMvvm;
@@ -158,6 +159,11 @@ namespace CalKj.Tests
             Assert.Contains("  \"Walking\" \"116.32 kJs\"", phone.Run("tap Exercise calculator"));
             Assert.Contains("  \"Walking\" \"27.80 Cal\"", phone.Run("tap FromCaloriesLabel"));
             Assert.Contains("  \"Walking\" \"55.60 Cal\"", phone.Run("type InputValueEntry 20"));
+
+            // Its hidden food row's command opens More info with the conversion of the typed value.
+            phone.Invoke(() => ((ExerciseToEnergyCalculatorPageModel)Phones.CurrentPage().BindingContext).ShowMoreInfo.Execute(null));
+            Assert.Contains("(MoreInfoPage)", phone.Run("screen"));
+            Assert.Equal("20.00 Cal = 83.68 kJ", phone.Text("InputResultLabel"));
         }
 
         [Fact]
@@ -219,7 +225,7 @@ namespace CalKj.Tests
 
         static string ToggleColours(Phone phone, string kj = null, string calories = null) => phone.Invoke(() =>
         {
-            var page = ((NavigationPage)((MasterDetailPage)Application.Current.MainPage).Detail).CurrentPage;
+            var page = Phones.CurrentPage();
             Color Resource(string key) => (Color)Application.Current.Resources[key];
             return kj != null
                 ? $"{Resource(kj)} {Resource(calories)}"

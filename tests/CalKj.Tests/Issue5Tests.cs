@@ -1,11 +1,14 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using CalKj.Core.Extensions;
 using CalKj.Core.Helpers;
 using CalKj.Core.Models;
+using CalKj.Core.PageModels;
 using CalKj.Core.Resources;
 using CalKj.Core.Services.Implementations.Calculators;
 using Device;
+using FreshMvvm;
 using Xamarin.Forms;
 using Xunit;
 
@@ -82,6 +85,16 @@ namespace CalKj.Tests
             Open(phone, "Calculator");
             phone.Run("type InputValueEntry 1000");
             Assert.StartsWith("Cycling ", phone.Text("ExerciseLabel"));
+        }
+
+        [Fact]
+        public async Task DobPageKeepsTheFirstPickedDate()
+        {
+            using var phone = Phones.Start();
+            await phone.Invoke(() => ((FreshBasePageModel)Phones.CurrentPage().BindingContext).CoreMethods.PushPageModel<DobPageModel>(new Profile()));
+            Assert.Contains("DatePicker#DateOfBirth 1990-07-15", phone.Run("screen"));
+
+            Assert.Contains("DatePicker#DateOfBirth 1985-02-03", phone.Run("pick DateOfBirth 1985-02-03"));
         }
 
         [Fact]
@@ -163,6 +176,15 @@ namespace CalKj.Tests
             Assert.Equal(expected, info.WeightCategory);
         }
 
+        // A profile without units gives no body information (no calculation), not a failed task.
+        [Fact]
+        public void ProfileWithoutUnitsGivesNoBodyInfo()
+        {
+            var profile = new Profile { Gender = Gender.Male, DateOfBirth = DateTime.Today.AddYears(-28), Weight = 80, Height = 180 };
+
+            Assert.Null(new BodyInfoService().CalculateBodyInformation(profile).Result);
+        }
+
         // Whole years from the birth date: the birthday itself counts, the day before does not.
         [Theory]
         [InlineData(0, 1874)]
@@ -200,7 +222,6 @@ namespace CalKj.Tests
 
         // A unit label is marked by the app's blue, the other one is grey.
         static bool Marked(Phone phone, string label) => phone.Invoke(() =>
-            ((NavigationPage)((MasterDetailPage)Application.Current.MainPage).Detail).CurrentPage
-                .FindByName<Label>(label).TextColor == (Color)Application.Current.Resources["PrimaryBlue"]);
+            Phones.CurrentPage().FindByName<Label>(label).TextColor == (Color)Application.Current.Resources["PrimaryBlue"]);
     }
 }

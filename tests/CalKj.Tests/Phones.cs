@@ -4,6 +4,7 @@ using System.IO;
 using System.Threading.Tasks;
 using Device;
 using Plugin.InAppBilling;
+using Xamarin.Forms;
 
 // One stand-in phone at a time: the app's platform and libraries are process-wide.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -37,6 +38,9 @@ namespace CalKj.Tests
             }
             return null;
         }
+
+        // The page shown in the detail area (call it on the phone's UI thread).
+        public static Page CurrentPage() => ((NavigationPage)((MasterDetailPage)Application.Current.MainPage).Detail).CurrentPage;
 
         public static string Preferences(this Phone phone) =>
             File.ReadAllText(Path.Combine(phone.DataDir, "shared_prefs", "CalKj.xml"));

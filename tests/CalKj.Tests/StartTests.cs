@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using CalKj.Core;
+using CalKj.Core.Helpers;
 using SQLite;
 using Xamarin.Forms;
 using Xunit;
@@ -31,13 +32,16 @@ namespace CalKj.Tests
         public void LaterStartRunsUpgradesAndShowsCalculator()
         {
             var dir = Phones.NewDataDir();
-            using (var first = Phones.Start(dir)) { }
+            using (var first = Phones.Start(dir))
+                first.Invoke(() => Settings.HasPerformedOct2019Upgrade = false);
 
             using var phone = Phones.Start(dir);
 
             Assert.DoesNotContain("(SplashPage)", phone.Log.Substring(phone.Log.IndexOf("(SplashPage)") + 1));
             Assert.Contains("--- CALCULATOR (CalculatorPage) ---", phone.Screen());
             Assert.Contains("<string name=\"RunCount\">2</string>", phone.Preferences());
+            // The upgrade replaced the database once; later starts keep the user's data.
+            Assert.Contains("<string name=\"HasPerformedOct2019Upgrade\">True</string>", phone.Preferences());
         }
 
         [Fact]

@@ -21,10 +21,10 @@ namespace CalKj.Core.Controls
             {
                 if (DateTime.Equals(SelectedDate, value)) return;
 
-                if (!_firstTime && value != SelectedDate)
-                {
-                    SetValue(SelectedDateProperty, value);
+                SetValue(SelectedDateProperty, value);
 
+                if (!_firstTime)
+                {
                     ((Command)DateChanged)?.Execute(value);
                 }
 
@@ -38,7 +38,7 @@ namespace CalKj.Core.Controls
 
         public static readonly BindableProperty DateChangedProperty =
             BindableProperty.Create(nameof(DateChanged), typeof(Command<DateTime>), typeof(InlineDatePicker), null,
-                BindingMode.OneWayToSource);
+                BindingMode.OneWay);
 
         public Command<DateTime> DateChanged
         {

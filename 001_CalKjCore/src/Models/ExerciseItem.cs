@@ -57,7 +57,7 @@ namespace CalKj.Core.Models
 
         private int _timeExercisingInMinutes;
 
-        [XmlAttribute("ExerciseValue")]
+        [XmlAttribute("TimeExercisingInMinutes")]
         public int TimeExercisingInMinutes
         {
             get { return _timeExercisingInMinutes; }

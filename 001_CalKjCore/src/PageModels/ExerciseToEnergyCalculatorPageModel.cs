@@ -204,21 +204,24 @@ namespace CalKj.Core.PageModels
           }
 
           InputValue = "10";
-          PageItems = new ObservableCollection<ExerciseItem>();
+          // The list is filled before it is shown, so a recalculation never meets it half built.
+          var pageItems = new ObservableCollection<ExerciseItem>();
 
           foreach (var exercise in _listOfExercises)
           {
             exercise.ResultText = await _exerciseCalculationService.CalculateEnergyFromExercise(_profile, int.Parse(InputValue), exercise, ConversionDirection);
-            PageItems.Add(exercise);
+            pageItems.Add(exercise);
           }
 
-          for (int i = 0; i < PageItems.Count; i++)
+          for (int i = 0; i < pageItems.Count; i++)
           {
-            if (PageItems[i].Name == _profile.FavouriteExerciseName)
+            if (pageItems[i].Name == _profile.FavouriteExerciseName)
             {
-              PageItems.Move(i, 0);
+              pageItems.Move(i, 0);
             }
           }
+
+          PageItems = pageItems;
         }).RunForget();
 
         if (Settings.HasPurchasedPlus == false)
@@ -296,6 +299,11 @@ namespace CalKj.Core.PageModels
         resultText = string.Empty;
         valid = false;
       }
+
+      if (valid) _energyConversionResult = await _energyCalculationService.Calculate(input, ConversionDirection);
+
+      // Until the list is loaded there is nothing to recalculate; loading calculates each item.
+      if (PageItems == null) return;
 
       foreach (var item in PageItems)
       {

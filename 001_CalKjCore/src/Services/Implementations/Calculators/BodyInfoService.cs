@@ -48,7 +48,7 @@ namespace CalKj.Core.Services.Implementations.Calculators
 					Logging.Log(e);
 				}
 
-				return null;
+				return Task.FromResult<BodyInfo>(null);
 			}
 		}
 
