@@ -86,7 +86,7 @@ namespace CalKj.Core.Extensions
             var ageInyears = dateOfBirth.GetAgeFromDob();
             if (ageInyears < 15)
                 return "Under 15";
-            if (ageInyears > 85)
+            if (ageInyears >= 85)
                 return "Over 85";
 
             var dict = new Dictionary<int, int>

@@ -326,6 +326,9 @@ namespace CalKj.Core.PageModels
                         }
                     }
 
+                    // A value typed while they loaded is calculated again with them.
+                    await Recalculate();
+
                     // Ensure favourite exercise is loaded before proceeding.  We want
                     // it loaded for later use.  Place a artificial 4 second delay here just
                     // when the app first loads up.

@@ -21,7 +21,7 @@ namespace CalKj.Core.Pages
             Color color = (Color)App.Current.Resources["PrimaryBlue"];
             var canvas = e.Surface.Canvas;
             canvas.Clear(SkiaSharp.SKColors.Transparent);
-            var paint = new SkiaSharp.SKPaint
+            using var paint = new SkiaSharp.SKPaint
             {
                 IsAntialias = true,
                 Style = SkiaSharp.SKPaintStyle.Stroke,

@@ -34,7 +34,7 @@ namespace CalKj.Core.Pages
         {
             var canvas = e.Surface.Canvas;
             canvas.Clear(SkiaSharp.SKColors.Transparent);
-            var paint = new SKPaint
+            using var paint = new SKPaint
             {
                 IsAntialias = true,
                 Style = SKPaintStyle.Fill,

@@ -34,7 +34,7 @@ namespace CalKj.Core.PageModels.CellModels
             BindableProperty.Create( 
                 propertyName: "DescriptionText", 
                 returnType: typeof(string), 
-                declaringType: typeof(Label), 
+                declaringType: typeof(ImageCellModel), 
                 defaultValue: default(string), 
                 propertyChanging: OnDescriptionTextChanging);
 

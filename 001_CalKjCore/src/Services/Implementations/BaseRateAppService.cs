@@ -148,7 +148,7 @@ namespace CalKj.Core.Services.Implementations
                 }
             }
 
-            if (Settings.LatestRatingSavePromptResult == PromptRateAppResult.DontAskAgain || Settings.LatestRatingSavePromptResult == PromptRateAppResult.RateApp) {
+            if (!PromptAgainForEachNewVersion && (Settings.LatestRatingSavePromptResult == PromptRateAppResult.DontAskAgain || Settings.LatestRatingSavePromptResult == PromptRateAppResult.RateApp)) {
                 return false;
             }
             return true;

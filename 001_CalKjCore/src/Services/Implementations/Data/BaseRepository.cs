@@ -1,6 +1,7 @@
 #region Usings
 
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -27,7 +28,7 @@ namespace CalKj.Core.Services.Implementations.Data
 
 		protected readonly AsyncLock Locker = new AsyncLock();
 
-		private static readonly IDictionary<Type, IEnumerable<PropertyInfo>> _propertyList = new Dictionary<Type, IEnumerable<PropertyInfo>>();
+		private static readonly IDictionary<Type, IEnumerable<PropertyInfo>> _propertyList = new ConcurrentDictionary<Type, IEnumerable<PropertyInfo>>();
 		protected readonly ISQLite SQLiteConnection;
 		protected readonly ITinyMessengerHub MessengerHub;
 		private TinyMessageSubscriptionToken _messageToken;
@@ -129,7 +130,7 @@ namespace CalKj.Core.Services.Implementations.Data
 					dateProps.Add(myProp);
 				}
 
-				_propertyList.Add(itemType, dateProps);
+				_propertyList[itemType] = dateProps;
 			}
 
 			foreach (var prop in _propertyList[itemType])
