@@ -205,6 +205,24 @@ namespace CalKj.Tests
             Assert.Equal(button == "Remind me later", again.Contains("DIALOG"));
         }
 
+        [Fact]
+        public async Task RatePromptLeftWithBackAnswersNothing()
+        {
+            using var phone = Phones.Start();
+            var service = FreshIOC.Container.Resolve<IRateAppService>();
+            phone.Invoke(() =>
+            {
+                Settings.RunCount = 5;
+                Settings.NextRatingReminderDate = DateTime.Now.AddHours(-1);
+            });
+            var answer = phone.Invoke(() => service.CheckAndDisplayRateDialog());
+            Assert.Contains("DIALOG \"Rate this app\"", phone.Run("screen"));
+
+            phone.Run("back");
+
+            Assert.Equal(PromptRateAppResult.NA, await answer.WaitAsync(TimeSpan.FromSeconds(5)));
+        }
+
         [Theory]
         [InlineData(5, -1, PromptRateAppResult.NA, true)]
         [InlineData(4, -1, PromptRateAppResult.NA, false)]

@@ -2,8 +2,12 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using CalKj.Core;
 using CalKj.Core.Helpers;
+using CalKj.Core.Services.Contracts;
+using CalKj.Core.Services.Contracts.Data;
+using FreshMvvm;
 using SQLite;
 using Xamarin.Forms;
 using Xunit;
@@ -26,6 +30,9 @@ namespace CalKj.Tests
             using var db = new SQLiteConnection(Path.Combine(phone.DataDir, "Documents", "calkj.db"));
             Assert.True(db.ExecuteScalar<int>("select count(*) from ExerciseItem") > 10);
             Assert.True(db.ExecuteScalar<int>("select count(*) from FoodItem") > 10);
+
+            phone.Invoke(Settings.Clear);
+            Assert.DoesNotContain("HasRunFirstTimeSetup", phone.Preferences());
         }
 
         [Fact]
@@ -42,6 +49,20 @@ namespace CalKj.Tests
             Assert.Contains("<string name=\"RunCount\">2</string>", phone.Preferences());
             // The upgrade replaced the database once; later starts keep the user's data.
             Assert.Contains("<string name=\"HasPerformedOct2019Upgrade\">True</string>", phone.Preferences());
+        }
+
+        [Fact]
+        public async Task DeletedDatabaseIsNotReadThroughAnOldConnection()
+        {
+            using var phone = Phones.Start();
+            var sqlite = FreshIOC.Container.Resolve<ISQLite>();
+            var foods = FreshIOC.Container.Resolve<IFoodRepository>();
+            await phone.Invoke(() => foods.DeleteAllRows());
+
+            phone.Invoke(sqlite.DeleteDatabase);
+            await phone.Invoke(sqlite.ReplaceDatabaseWithDefault);
+
+            Assert.True(await phone.Invoke(() => foods.CountAllRows()) > 10);
         }
 
         [Fact]

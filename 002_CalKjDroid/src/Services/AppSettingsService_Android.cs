@@ -86,6 +86,7 @@ namespace CalKj.Droid.Services
 
             var sharedPrefEditor = sharedPref.Edit();
             sharedPrefEditor.Clear();
+            sharedPrefEditor.Commit();
         }
     }
 }

@@ -64,6 +64,9 @@ namespace CalKj.Droid.Services
                         taskCompletion.SetResult(PromptRateAppResult.RateApp);
                     });
 
+                    // Back or a tap outside the dialog answers nothing, so the caller need not wait.
+                    alert.CancelEvent += (s, e) => taskCompletion.TrySetResult(PromptRateAppResult.NA);
+
                     alert.Show();
                 }
                 catch (Exception ex)

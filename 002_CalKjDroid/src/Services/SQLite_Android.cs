@@ -77,6 +77,8 @@ namespace CalKj.Droid.Services
             try
             {
                 _conn?.Close();
+                // The async connections in use come from sqlite-net's pool: close them too.
+                SQLiteAsyncConnection.ResetPool();
             }
             catch
             {
@@ -92,6 +94,7 @@ namespace CalKj.Droid.Services
 
         public void CloseConnection()
         {
+            SQLiteAsyncConnection.ResetPool();
             if (_conn != null)
             {
                 _conn?.Close();

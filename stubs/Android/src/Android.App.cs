@@ -104,7 +104,6 @@ namespace Android.App
         internal string Kind { get; set; } = "DIALOG";
         internal string Title { get; set; }
         internal string Message { get; set; }
-        internal Action Cancelled { get; set; }
         internal IEnumerable<string> ButtonTexts => _buttons.Values.Select(b => b.Text);
 
         public void SetButton(string text, EventHandler<DialogClickEventArgs> handler) => _buttons[1] = (text, handler);
@@ -133,10 +132,13 @@ namespace Android.App
             return true;
         }
 
+        // Back (or a tap outside it) cancels the dialog: it closes and its cancel listeners hear of it.
+        public event EventHandler CancelEvent;
+
         internal void Cancel()
         {
             Dismiss();
-            Cancelled?.Invoke();
+            CancelEvent?.Invoke(this, EventArgs.Empty);
         }
 
         public class Builder

@@ -190,7 +190,7 @@ namespace Xamarin.Forms.Platform.Android
             if (arguments.Accept != null)
                 dialog.SetButton(arguments.Accept, (sender, e) => arguments.SetResult(true));
             dialog.SetButton2(arguments.Cancel, (sender, e) => arguments.SetResult(false));
-            dialog.Cancelled = () => arguments.SetResult(false);
+            dialog.CancelEvent += (sender, e) => arguments.SetResult(false);
             dialog.Show();
         }
 
