@@ -329,7 +329,7 @@ namespace CalKj.Core.PageModels
             }
             catch (Exception ex)
             {
-                Logging.LogError(ex, "InitAsync", "/Users/solvanex/BuildAgents/SolvaNex/_work/1/s/CalKj/CalKj/PageModels/CalculatorModels/MoreInfoPageModel.cs", 172, false);
+                Logging.LogError(ex);
             }
         }
 
@@ -346,7 +346,7 @@ namespace CalKj.Core.PageModels
             }
             catch (Exception ex)
             {
-                Logging.LogError(ex, "ReverseInitAsync", "/Users/solvanex/BuildAgents/SolvaNex/_work/1/s/CalKj/CalKj/PageModels/CalculatorModels/MoreInfoPageModel.cs", 194, false);
+                Logging.LogError(ex);
             }
 
         }
