@@ -49,19 +49,19 @@ namespace CalKj.Core.Helpers
         // RemoteConfig
         public static int CalculatorLoadDisplayAdFrequency
         {
-            get => AppSettings.Value.GetAppPreference<int>(nameof(CalculatorLoadDisplayAdFrequency), 10);
+            get => AppSettings.Value.GetAppPreference<int>(nameof(CalculatorLoadDisplayAdFrequency), Constants.CalculatorLoadDisplayAdFrequencyDefault);
             set => AppSettings.Value.SaveAppPreference(nameof(CalculatorLoadDisplayAdFrequency), value);
         }
 
         public static int PurchasePlusAdEnableTimerFrequency
         {
-            get => AppSettings.Value.GetAppPreference<int>(nameof(PurchasePlusAdEnableTimerFrequency), 10);
+            get => AppSettings.Value.GetAppPreference<int>(nameof(PurchasePlusAdEnableTimerFrequency), Constants.PurchasePlusAdEnableTimerFrequencyDefault);
             set => AppSettings.Value.SaveAppPreference(nameof(PurchasePlusAdEnableTimerFrequency), value);
         }
 
         public static double SecondsBeforeEnablingCancelOnAdScreen
         {
-            get => AppSettings.Value.GetAppPreference<double>(nameof(SecondsBeforeEnablingCancelOnAdScreen), 3);
+            get => AppSettings.Value.GetAppPreference<double>(nameof(SecondsBeforeEnablingCancelOnAdScreen), Constants.SecondsBeforeEnablingCancelOnAdScreenDefault);
             set => AppSettings.Value.SaveAppPreference(nameof(SecondsBeforeEnablingCancelOnAdScreen), value);
         }
 

@@ -421,7 +421,7 @@ namespace CalKj.Core.PageModels
             }
             else
             {
-                FoodIcon = "graph.png";
+                FoodIcon = Helpers.Constants.DefaultNoMatchingFoodIcon;
                 FoodText = AppText.TapForMoreInformation;
             }
 
@@ -431,7 +431,7 @@ namespace CalKj.Core.PageModels
 
             if (Settings.HasPurchasedPlus && !_profile.IsValid() && conversionResult.Result > 0)
             {
-                ExerciseIcon = "unknown.png";
+                ExerciseIcon = Helpers.Constants.DefaultCantCalculateExerciseIcon;
                 ExerciseText = AppText.ResultTextToExerciseError;
 
                 IsTapForMoreExerciseVisible = true;

@@ -313,7 +313,7 @@ namespace CalKj.Core.PageModels
 
                 if (Settings.HasPurchasedPlus && !_profile.IsValid() && _energyConversionResult.Result > 0)
                 {
-                    ExerciseIcon = "unknown.png";
+                    ExerciseIcon = Helpers.Constants.DefaultCantCalculateExerciseIcon;
                     ExerciseText = AppText.ResultTextToExerciseError;
                 }
                 else

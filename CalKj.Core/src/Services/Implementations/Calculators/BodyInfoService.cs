@@ -67,23 +67,23 @@ namespace CalKj.Core.Services.Implementations.Calculators
 			if (_profile.HeightUoM.Value == UnitOfMeasurement.Imperial)
 			{
 				_heightInInches = _profile.Height.Value;
-				_heightInCms = (int) Math.Round((_profile.Height.Value * 2.54f), 0);
+				_heightInCms = (int) Math.Round((_profile.Height.Value * Helpers.Constants.CentimetersInInch), 0);
 			}
 			else
 			{
 				_heightInCms = _profile.Height.Value;
-				_heightInInches = (int) Math.Round((_profile.Height.Value / 2.54f), 0);
+				_heightInInches = (int) Math.Round((_profile.Height.Value / Helpers.Constants.CentimetersInInch), 0);
 			}
 
 			if (_profile.WeightUoM.Value == UnitOfMeasurement.Imperial)
 			{
 				_weightInPounds = _profile.Weight.Value;
-				_weightInKilos = (int) Math.Round((_profile.Weight.Value / 2.204622507095337), 0);
+				_weightInKilos = (int) Math.Round((_profile.Weight.Value / Helpers.Constants.PoundsInKilogram), 0);
 			}
 			else
 			{
 				_weightInKilos = _profile.Weight.Value;
-				_weightInPounds = (int) Math.Round((_profile.Weight.Value * 2.204622507095337), 0);
+				_weightInPounds = (int) Math.Round((_profile.Weight.Value * Helpers.Constants.PoundsInKilogram), 0);
 			}
 
 			var metres = (float) _heightInCms / 100f;
@@ -163,8 +163,8 @@ namespace CalKj.Core.Services.Implementations.Calculators
 			_bodyInfo.LowIdealWeightMetric = (int) Math.Round(lowresult, 0);
 			_bodyInfo.HighIdealWeightMetric = (int) Math.Round(highResult, 0);
 
-			_bodyInfo.LowIdealWeightImperial = (int) Math.Round(lowresult * 2.204622507095337, 0);
-			_bodyInfo.HighIdealWeightImperial = (int) Math.Round(highResult * 2.204622507095337, 0);
+			_bodyInfo.LowIdealWeightImperial = (int) Math.Round(lowresult * Helpers.Constants.PoundsInKilogram, 0);
+			_bodyInfo.HighIdealWeightImperial = (int) Math.Round(highResult * Helpers.Constants.PoundsInKilogram, 0);
 		}
 
 		private void CalculateHeartRates()

@@ -36,7 +36,7 @@ namespace CalKj.Core.Services.Implementations.Calculators
 			weightInPounds = profile.Weight.Value;
 			if (profile.WeightUoM.Value == UnitOfMeasurement.Metric)
 			{
-				weightInPounds = profile.Weight.Value * 2.204622507095337;
+				weightInPounds = profile.Weight.Value * Helpers.Constants.PoundsInKilogram;
 			}
 
 			var minutes = kiloJoules / Helpers.Constants.JoulesInCalorie / (exercise.ExerciseValue * weightInPounds);
@@ -122,7 +122,7 @@ namespace CalKj.Core.Services.Implementations.Calculators
 			{
 				if (profile.Weight.HasValue)
 				{
-					weightInPounds = profile.Weight.Value * 2.204622507095337;
+					weightInPounds = profile.Weight.Value * Helpers.Constants.PoundsInKilogram;
 				}
 			}
 
