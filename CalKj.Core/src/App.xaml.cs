@@ -137,7 +137,7 @@ namespace CalKj.Core
                             // something.
                             if (await upgradeService.UpgradeLegacySettingsIfRequired())
                             {
-                                await FreshIOC.Container.Resolve<IAnalyticsService>().LogEvent("LegacyUserSettingsUpgraded");
+                                await FreshIOC.Container.Resolve<IAnalyticsService>().LogEvent(AnalyticsEvents.LegacyUserSettingsUpgraded);
                             }
                         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using CalKj.Core.Attributes;
 using CalKj.Core.Extensions;
+using CalKj.Core.Helpers;
 using CalKj.Core.Models;
 using CalKj.Core.Services.Contracts;
 using CalKj.Core.Services.Contracts.Data;
@@ -110,7 +111,7 @@ namespace CalKj.Core.PageModels
                 {
                     var ageBracket = Profile.DateOfBirth.Value.GetAgeBracketFromDob();
                     Logging.Log($"Age bracket: {ageBracket}", LogLevel.Debug);
-                    await _analyticsService.SetUserProperty("UserAgeBracket", ageBracket);
+                    await _analyticsService.SetUserProperty(AnalyticsUserProperties.AgeBracket, ageBracket);
                 }
             }
             catch (Exception ex)

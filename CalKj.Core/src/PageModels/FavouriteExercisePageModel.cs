@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using CalKj.Core.Attributes;
 using CalKj.Core.Extensions;
+using CalKj.Core.Helpers;
 using CalKj.Core.PageModels.CellModels;
 using CalKj.Core.Services.Contracts;
 using CalKj.Core.Services.Contracts.Data;
@@ -186,7 +187,7 @@ namespace CalKj.Core.PageModels
 
 				if (_didUpdateData)
 				{
-					await _analyticsService.SetUserProperty("UserFavouriteExercise", _profile.FavouriteExerciseName);
+					await _analyticsService.SetUserProperty(AnalyticsUserProperties.FavouriteExercise, _profile.FavouriteExerciseName);
 				}
 			}
 			catch (Exception ex)

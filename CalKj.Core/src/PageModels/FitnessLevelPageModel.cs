@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using CalKj.Core.Attributes;
 using CalKj.Core.Extensions;
+using CalKj.Core.Helpers;
 using CalKj.Core.Models;
 using CalKj.Core.Services.Contracts;
 using CalKj.Core.Services.Contracts.Data;
@@ -107,7 +108,7 @@ namespace CalKj.Core.PageModels
 
 				if (_didUpdateData)
 				{
-					await _analyticsService.SetUserProperty("UserFitnessLevel", Profile.FitnessLevel.ToString());
+					await _analyticsService.SetUserProperty(AnalyticsUserProperties.FitnessLevel, Profile.FitnessLevel.ToString());
 				}
 			}
 			catch (Exception ex)

@@ -6,6 +6,7 @@ using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using CalKj.Core.Extensions;
+using CalKj.Core.Helpers;
 using Xamarin.Forms;
 
 namespace CalKj.Core.PageModels
@@ -108,7 +109,7 @@ namespace CalKj.Core.PageModels
 
 				if (_didUpdateData)
 				{
-					await _analyticsService.SetUserProperty("UserGender", Profile.Gender.ToString());
+					await _analyticsService.SetUserProperty(AnalyticsUserProperties.Gender, Profile.Gender.ToString());
 				}
 			}
 	        catch (Exception ex)

@@ -4,6 +4,7 @@ namespace CalKj.Core.PageModels
     using System.Windows.Input;
     using CalKj.Core.Attributes;
     using CalKj.Core.Extensions;
+    using CalKj.Core.Helpers;
     using CalKj.Core.Models;
     using CalKj.Core.Services.Contracts;
     using CalKj.Core.Services.Contracts.Calculators;
@@ -233,7 +234,7 @@ namespace CalKj.Core.PageModels
                     if (info != null)
                     {
                         await _analyticsService.SetUserProperty(
-                            propertyName: "UserWeightCategory",
+                            propertyName: AnalyticsUserProperties.WeightCategory,
                             value: info.WeightCategory.ToString());
                     }
                 }

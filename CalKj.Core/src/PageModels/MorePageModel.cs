@@ -212,7 +212,7 @@ namespace CalKj.Core.PageModels
                     IsToggled = Settings.AllowAnonymousUsageStats,
                     OnToggled = newValue =>
                     {
-                        var eventName = newValue ? "EnabledAnalytics" : "DisabledAnalytics";
+                        var eventName = newValue ? AnalyticsEvents.EnabledAnalytics : AnalyticsEvents.DisabledAnalytics;
                         FreshIOC.Container.Resolve<IAnalyticsService>().LogEvent(eventName);
                         Settings.AllowAnonymousUsageStats = newValue;
                     }
@@ -290,10 +290,10 @@ namespace CalKj.Core.PageModels
 
                     await RefreshListItems();
 
-                    await _analyticsService.LogEvent("RestorePurchase", new Dictionary<string, string>
+                    await _analyticsService.LogEvent(AnalyticsEvents.RestorePurchase, new Dictionary<string, string>
                     {
-                        { "EventTrigger", "Manual" },
-                        { "ProductId", productId }
+                        { AnalyticsParameters.EventTrigger, AnalyticsParameterValues.Manual },
+                        { AnalyticsParameters.ProductId, productId }
                     });
 
                     await _dialogService.ShowSuccessHUD(AppText.PurchasesRestored);

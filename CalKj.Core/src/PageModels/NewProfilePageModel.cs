@@ -323,7 +323,7 @@ namespace CalKj.Core.PageModels
                 if (_didUpdateData)
                 {
                     await _analyticsService.SetUserProperty(
-                        propertyName: "UserGender",
+                        propertyName: AnalyticsUserProperties.Gender,
                         value: Profile.Gender.ToString());
 
                     var info = await _bodyInfoService.CalculateBodyInformation(Profile);
@@ -331,7 +331,7 @@ namespace CalKj.Core.PageModels
                     if (info != null)
                     {
                         await _analyticsService.SetUserProperty(
-                            propertyName: "UserWeightCategory",
+                            propertyName: AnalyticsUserProperties.WeightCategory,
                             value: info.WeightCategory.ToString());
                     }
 
@@ -341,7 +341,7 @@ namespace CalKj.Core.PageModels
                         $"Age bracket: {ageBracket}".Log(LogLevel.Debug);
 
                         await _analyticsService.SetUserProperty(
-                            propertyName: "UserAgeBracket",
+                            propertyName: AnalyticsUserProperties.AgeBracket,
                             value: ageBracket);
                     }
                 }

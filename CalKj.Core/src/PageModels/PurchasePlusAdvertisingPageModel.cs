@@ -117,7 +117,7 @@ namespace CalKj.Core.PageModels
             {
                 return _cancelCommand ??= new Command(async o =>
                 {
-                    await _analyticsService.LogEvent("DismissPurchasePlus");
+                    await _analyticsService.LogEvent(AnalyticsEvents.DismissPurchasePlus);
                     await CoreMethods.PopPageModel(LoadedAutomatically);
                 }, o => CancelButtonEnabled);
             }
@@ -242,7 +242,7 @@ namespace CalKj.Core.PageModels
         {
             try
             {
-                await _analyticsService.LogEvent("TappedPurchasePlus");
+                await _analyticsService.LogEvent(AnalyticsEvents.TappedPurchasePlus);
 
                 string productId = PurchasingUtils.GetPlusInAppPurchaseProductId();
                 if (await _purchasingService.PurchaseNonConsumable(productId))

@@ -1,4 +1,5 @@
 using CalKj.Core.Services.Contracts;
+using CalKj.Core.Helpers;
 using Microsoft.AppCenter.Analytics;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,8 +13,8 @@ namespace CalKj.Core.Services.Implementations
 
         public virtual Task LogEvent (string eventId, IDictionary<string, string> parameters)
         {
-            if (eventId == "ScreenView") {
-                Analytics.TrackEvent (parameters.FirstOrDefault (x => x.Key == "ScreenName").Value + " Screen");
+            if (eventId == AnalyticsEvents.ScreenView) {
+                Analytics.TrackEvent (parameters.FirstOrDefault (x => x.Key == AnalyticsParameters.ScreenName).Value + " Screen");
             } else {
                 Analytics.TrackEvent (eventId, parameters);
             }
@@ -39,9 +40,9 @@ namespace CalKj.Core.Services.Implementations
 
         public virtual Task LogNavigation (string screenName)
         {
-            LogEvent ("ScreenView", new Dictionary<string, string>() {
+            LogEvent (AnalyticsEvents.ScreenView, new Dictionary<string, string>() {
                 { 
-                    "ScreenName",
+                    AnalyticsParameters.ScreenName,
                     screenName
                 }
             });
@@ -50,9 +51,9 @@ namespace CalKj.Core.Services.Implementations
 
         public Task LogError (string errorDetails)
         {
-            LogEvent ("Error", new Dictionary<string, string>(){
+            LogEvent (AnalyticsEvents.Error, new Dictionary<string, string>(){
                 {
-                    "ErrorDetails",
+                    AnalyticsParameters.ErrorDetails,
                     errorDetails
                 }
             });

@@ -88,7 +88,7 @@ namespace CalKj.Core.Services.Implementations
                 // next reminder
                 Settings.NextRatingReminderDate = DateUtils.CurrentDateTime ().Add (TimeToSnoozeReminderFor);
 
-                await FreshIOC.Container.Resolve<IAnalyticsService> ().LogEvent ("AutoPromptRateApp", new Dictionary<string, string>() { { "AutoPromptRateResponse", result.ToString () } });
+                await FreshIOC.Container.Resolve<IAnalyticsService> ().LogEvent (AnalyticsEvents.AutoPromptRateApp, new Dictionary<string, string>() { { AnalyticsParameters.AutoPromptRateResponse, result.ToString () } });
             } catch (Exception ex) {
                 Logging.LogError (ex);
             }

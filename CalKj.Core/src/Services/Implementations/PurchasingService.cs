@@ -265,18 +265,18 @@ namespace CalKj.Core.Services.Implementations
 			if (state == PurchaseState.Purchased)
 			{
 				var price = await GetProductPriceText(productId);
-				await _analyticsService.LogEvent("PurchasedPlus", new Dictionary<string, string>
+				await _analyticsService.LogEvent(AnalyticsEvents.PurchasedPlus, new Dictionary<string, string>
 				{
-					{"PurchasePrice", price},
-					{"ProductId", productId}
+					{AnalyticsParameters.PurchasePrice, price},
+					{AnalyticsParameters.ProductId, productId}
 				});
 				return;
 			}
 
-			await _analyticsService.LogEvent("PurchasePlusProcessResult", new Dictionary<string, string>
+			await _analyticsService.LogEvent(AnalyticsEvents.PurchasePlusProcessResult, new Dictionary<string, string>
 			{
-				{"PurchasePlusResult", state.ToString()},
-				{"ProductId", productId}
+				{AnalyticsParameters.PurchasePlusResult, state.ToString()},
+				{AnalyticsParameters.ProductId, productId}
 			});
 		}
 
@@ -360,9 +360,9 @@ namespace CalKj.Core.Services.Implementations
 						Logging.Log(purchaseEx.ToString(), LogLevel.Debug);
 					}
 
-					await _analyticsService.LogEvent("PurchaseError", new Dictionary<string, string>
+					await _analyticsService.LogEvent(AnalyticsEvents.PurchaseError, new Dictionary<string, string>
 					{
-						{"PurchaseErrorResult", purchaseEx.PurchaseError.ToString()},
+						{AnalyticsParameters.PurchaseErrorResult, purchaseEx.PurchaseError.ToString()},
 					});
 				}
 			}
