@@ -1,6 +1,7 @@
 using Android.Content;
 using CalKj.Core;
 using CalKj.Core.Extensions;
+using CalKj.Core.Helpers;
 using CalKj.Core.Resources;
 using CalKj.Core.Services.Contracts;
 using CalKj.Core.Utilities;
@@ -77,23 +78,21 @@ namespace CalKj.Droid.Services
                 }
 
 
-                var fn = "CalKjDatabase_{0:yyyy-MM-dd_HH-mm}.zip".FormatWith(DateUtils.CurrentDateTime());
+                var zipFileName = Constants.ExportedDatabaseZipFileName.FormatWith(DateUtils.CurrentDateTime());
 
                 Directory.CreateDirectory(exportPath);
-                var fn1 = Path.Combine(exportPath, fn);
-                if (File.Exists(fn1))
+                var zipFilePath = Path.Combine(exportPath, zipFileName);
+                if (File.Exists(zipFilePath))
                 {
-                    File.Delete(fn1);
+                    File.Delete(zipFilePath);
                 }
 
-                ZipFile(fn1, copyFilepath);
-
-                var mimeType = "application/zip";
+                ZipFile(zipFilePath, copyFilepath);
 
                 // Create a chooser for the type of Activity we want to do upon selecting a file
                 var chooserIntent = Intent.CreateChooser(new Intent(Intent.ActionSend)
-                    .SetType(mimeType)
-                    .PutExtra(Intent.ExtraStream, Android.Net.Uri.FromFile(new Java.IO.File(fn1))),
+                    .SetType(Constants.ZipMimeType)
+                    .PutExtra(Intent.ExtraStream, Android.Net.Uri.FromFile(new Java.IO.File(zipFilePath))),
                     $"{AppText.Send}");
 
                 _context.StartActivity(chooserIntent);
