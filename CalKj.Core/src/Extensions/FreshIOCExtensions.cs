@@ -6,16 +6,14 @@ namespace CalKj.Core.Extensions
     {
         public static T TryResolve<T>(this IFreshIOC container) where T : class
         {
-			T result = default(T);
 			try
 			{
-    			result = FreshIOC.Container.Resolve<T>();
+    			return FreshIOC.Container.Resolve<T>();
 			}
 			catch
 			{
     			return default(T);
 			}
-			return result;
 
         }
     }

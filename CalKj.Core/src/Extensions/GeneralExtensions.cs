@@ -23,11 +23,7 @@ namespace CalKj.Core.Extensions
 
         public static async Task<T> FromJson<T>(this string json)
         {
-            T result = default(T);
-
-            await Task.Run(() => { return result = JsonConvert.DeserializeObject<T>(json); });
-
-            return result;
+            return await Task.Run(() => JsonConvert.DeserializeObject<T>(json));
         }
     }
 }

@@ -492,13 +492,11 @@ namespace CalKj.Core.PageModels
         private string GetSelectedItems(ICollection collection)
         {
             var selectedItems = string.Empty;
-            int i = 0;
 
             foreach (var item in collection)
             {
                 selectedItems += item?.ToString();
                 selectedItems += "/";
-                i++;
             }
 
             selectedItems = selectedItems.Remove(selectedItems.Length - 1);

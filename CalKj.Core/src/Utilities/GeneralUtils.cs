@@ -11,11 +11,9 @@ namespace CalKj.Core.Utilities
         {
             var assembly = typeof(App).GetTypeInfo ().Assembly;
             var stream = assembly.GetManifestResourceStream (file);
-            var text = "";
             using (var reader = new System.IO.StreamReader (stream)) {
-                text = reader.ReadToEnd ();
+                return reader.ReadToEnd ();
             }
-            return text;
         }
 
         public static string GetAppName ()

@@ -21,8 +21,7 @@ namespace CalKj.Droid.Services
             try
             {
                 var info = _context.PackageManager.GetPackageInfo(_context.PackageName, 0);
-                int versionCode = info.VersionCode;
-                return Task.FromResult(versionCode.ToString());
+                return Task.FromResult(info.VersionCode.ToString());
             }
             catch (Exception ex)
             {

@@ -70,8 +70,7 @@ namespace CalKj.Droid.Services
                 var sharedPref = Android.App.Application.Context.GetSharedPreferences(
                     StorageKeyName, FileCreationMode.Private);
 
-                string preferenceValue = sharedPref.GetString(preferenceKey, "");
-                return preferenceValue;
+                return sharedPref.GetString(preferenceKey, "");
             }
             catch (System.Exception ex)
             {

@@ -38,8 +38,7 @@ namespace CalKj.Droid.Services
         {
             try
             {
-                bool confirm = await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(title, message, okText, cancelText);
-                return confirm;
+                return await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(title, message, okText, cancelText);
             }
             catch (Exception ex)
             {

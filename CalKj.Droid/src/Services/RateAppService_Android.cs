@@ -40,7 +40,7 @@ namespace CalKj.Droid.Services
             {
                 try
                 {
-                    var dlgAlert = (new AlertDialog.Builder(_context));
+                    var dlgAlert = new AlertDialog.Builder(_context);
                     dlgAlert.SetTitle(TitleText);
                     dlgAlert.SetMessage(MessageText);
                     dlgAlert.SetIcon(Resource.Drawable.icon);
@@ -75,9 +75,7 @@ namespace CalKj.Droid.Services
                 }
             });
 
-            var result = await taskCompletion.Task;
-
-            return result;
+            return await taskCompletion.Task;
         }
 
     }

@@ -56,12 +56,6 @@ namespace CalKj.Droid.Services
                         new SQLiteConnectionWithLock(
                             new SQLiteConnectionString(dbPath, 
                                                        SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create | SQLiteOpenFlags.FullMutex, 
-                                                       true, 
-                                                       (object)null, 
-                                                       null, 
-                                                       null, 
-                                                       null, 
-                                                       "yyyy'-'MM'-'dd'T'HH':'mm':'ss'.'fff", 
                                                        true));
                 }
                 return _conn;

@@ -32,9 +32,7 @@ namespace CalKj.Core.Services.Implementations
 					response.EnsureSuccessStatusCode();
 
 					var responseString = response.Content.ReadAsStringAsync().Result;
-					var remoteConfig = await responseString.FromJson<RemoteCalKjConfig>();
-
-					return remoteConfig;
+					return await responseString.FromJson<RemoteCalKjConfig>();
 				}
 				catch (Exception e)
 				{

@@ -73,16 +73,14 @@ namespace CalKj.Core.Services.Implementations.Data
 
 		private void SetUpdatedTimestamps(T item, DateTime date)
 		{
-			var item1 = item as BaseDataObject;
-			if (item1 != null) item1.UpdatedAt = date;
+			if (item != null) item.UpdatedAt = date;
 		}
 
 		private void SetUpdatedTimestamps(T item) => SetUpdatedTimestamps(item, DateUtils.CurrentDateTime());
 
 		private void SetNewTimestamps(T item, DateTime date)
 		{
-			var item1 = item as BaseDataObject;
-			if (item1 != null) item1.CreatedAt = item1.UpdatedAt = date;
+			if (item != null) item.CreatedAt = item.UpdatedAt = date;
 		}
 
 		private void SetNewTimestamps(T item) => SetNewTimestamps(item, DateUtils.CurrentDateTime());
