@@ -122,17 +122,17 @@ namespace CalKj.Core.PageModels
             }
         }
 
-        string _descriptionText;
+        string _foodDescriptionText;
         public string FoodDescriptionText
         {
-            get { return _descriptionText; }
+            get { return _foodDescriptionText; }
             set
             {
-                if (string.Equals(_descriptionText, value))
+                if (string.Equals(_foodDescriptionText, value))
                 {
                     return;
                 }
-                _descriptionText = value;
+                _foodDescriptionText = value;
                 RaisePropertyChanged();
             }
         }
@@ -214,17 +214,17 @@ namespace CalKj.Core.PageModels
             }
         }
 
-        bool _willOpenPurchasePlusAd;
+        bool _willPromptPurchasePlusAd;
         public bool WillPromptPurchasePlusAd
         {
-            get { return _willOpenPurchasePlusAd; }
+            get { return _willPromptPurchasePlusAd; }
             set
             {
-                if (_willOpenPurchasePlusAd == value)
+                if (_willPromptPurchasePlusAd == value)
                 {
                     return;
                 }
-                _willOpenPurchasePlusAd = value;
+                _willPromptPurchasePlusAd = value;
                 RaisePropertyChanged();
             }
         }

@@ -102,10 +102,10 @@ namespace CalKj.Core.PageModels
                             Profile.Height.Value, measurementHeightUnitOfMeasurement);
                 }
 
-                string favendValue = AppText.NotSelected;
+                string favouriteExerciseValue = AppText.NotSelected;
                 if (!string.IsNullOrEmpty(Profile.FavouriteExerciseName))
                 {
-                    favendValue = AppText.ResourceManager.GetString(Profile.FavouriteExerciseName);
+                    favouriteExerciseValue = AppText.ResourceManager.GetString(Profile.FavouriteExerciseName);
                 }
 
                 PageItems.Clear();
@@ -138,7 +138,7 @@ namespace CalKj.Core.PageModels
                 {
                     Image = "favexercise.png",
                     Text = AppText.FavouriteExercise,
-                    DescriptionText = favendValue,
+                    DescriptionText = favouriteExerciseValue,
                     ShowDisclosure = true,
                     Tapped = async () => await CoreMethods.PushPageModel<FavouriteExercisePageModel>(Profile)
                 });
