@@ -12,7 +12,7 @@ using Xunit;
 
 namespace CalKj.Tests
 {
-    public class Issue4Tests
+    public class CalculatorTests
     {
         [Fact]
         public void CalculatorConvertsComparesAndSwitchesDirection()

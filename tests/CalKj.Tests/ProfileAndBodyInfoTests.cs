@@ -14,8 +14,8 @@ using Xunit;
 
 namespace CalKj.Tests
 {
-    // Issue 5: Profile (NewProfilePage), the favourite exercise popup, body information.
-    public class Issue5Tests
+    // Profile (NewProfilePage), the favourite exercise popup, body information.
+    public class ProfileAndBodyInfoTests
     {
         [Fact]
         public void ProfileSavesGenderBirthDateAndMeasurementsSendsUserPropertiesAndShowsThemAgain()

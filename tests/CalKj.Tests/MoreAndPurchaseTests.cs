@@ -14,8 +14,8 @@ using Xunit;
 
 namespace CalKj.Tests
 {
-    // Issue 6: the More page, Purchase Plus, the rating prompt and the database export.
-    public class Issue6Tests
+    // The More page, Purchase Plus, the rating prompt and the database export.
+    public class MoreAndPurchaseTests
     {
         static Device.Phone OpenMore()
         {

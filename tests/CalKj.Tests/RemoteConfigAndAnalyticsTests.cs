@@ -11,7 +11,7 @@ using Xunit;
 
 namespace CalKj.Tests
 {
-    public class Issue7Tests
+    public class RemoteConfigAndAnalyticsTests
     {
         [Fact]
         public void FirstStartFetchesRemoteConfigSoSecondCalculatorDisplayOpensPurchasePlus()
