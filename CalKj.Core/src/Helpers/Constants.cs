@@ -1,8 +1,3 @@
-#region
-
-
-#endregion
-
 namespace CalKj.Core.Helpers
 {
     public static class Constants
